@@ -33,6 +33,11 @@ namespace BackupMonitor.Service.Data
             // wherever both touch the same property.
             modelBuilder.ApplyConfigurationsFromAssembly(typeof(AppDbContext).Assembly);
             
+            modelBuilder.Entity<BackupModel>()
+                .HasMany(b => b.Times)
+                .WithOne()
+                .HasForeignKey(t => t.BackupId);
+
             // Indexi
             modelBuilder.Entity<BackupHistoryModel>()
                 .HasIndex(h => h.BackupModelId);

@@ -12,7 +12,7 @@ namespace BackupMonitor.Service.Helper
     /// Process-wide shared state; every member is static, so all requests, circuits and users of
     /// the service see the same values.
     /// </summary>
-    public static class Globalne
+    public static partial class Globalne
     {
         static string _naslov;
         public static string AuthScheme { get; set; } = "ap-auth";
@@ -51,8 +51,6 @@ namespace BackupMonitor.Service.Helper
                 MainLayout.NotifyNaslovChanged();
             }
         }
-
-        public static OstaloModel Ostalo { get; set; } = null;
 
         // Handter za SignalR
         private static event Action SignalRStateChanged;

@@ -8,11 +8,9 @@ using System.Collections.Generic;
 using System.Linq;
 using BackupMonitor.Service;
 using BackupMonitor.Service.Services;
-using static BackupMonitor.Service.Interfaces.IServices;
 using static Services.SignalRHubService;
 using BackupMonitor.Service.Interfaces;
 using BackupMonitor.Data.Services;
-using static BackupMonitor.Service.Services.AppState;
 using BackupMonitor.Data;
 
 /// <summary>

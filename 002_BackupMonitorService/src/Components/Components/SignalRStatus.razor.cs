@@ -4,11 +4,9 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using BackupMonitor.Service;
 using BackupMonitor.Service.Services;
-using static BackupMonitor.Service.Interfaces.IServices;
 using static Services.SignalRHubService;
 using BackupMonitor.Service.Interfaces;
 using BackupMonitor.Data.Services;
-using static BackupMonitor.Service.Services.AppState;
 using BackupMonitor.Data;
 
 /// <summary>

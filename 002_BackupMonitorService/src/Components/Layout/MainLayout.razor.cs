@@ -7,8 +7,6 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.Routing;
 using BackupMonitor.Data;
-using BackupMonitor.Data.Common;
-using BackupMonitor.Data.Interfaces;
 using BackupMonitor.Data.Services;
 using BackupMonitor.Service.Components.Components;
 using BackupMonitor.Service.Interfaces;

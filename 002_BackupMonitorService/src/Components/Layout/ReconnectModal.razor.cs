@@ -1,5 +1,4 @@
 using BackupMonitor.Data;
-using BackupMonitor.Data.Interfaces;
 using BackupMonitor.Data.Services;
 using BackupMonitor.Service.Components.Components;
 using BackupMonitor.Service.Interfaces;

@@ -1729,7 +1729,7 @@ namespace BackupMonitor.Service.Components.Pages
                 __builder2.AddAttribute(1214, "class", "btn btn-outline-primary");
                 __builder2.AddAttribute(1215, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, async () =>
                 {
-                    await TestCurrentConnection();
+                    await TestFtpConnection();
                 }
                 ));
                 // Testing is blocked while a test runs and while the address is empty; only

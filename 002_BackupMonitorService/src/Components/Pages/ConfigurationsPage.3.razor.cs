@@ -8,8 +8,6 @@ namespace BackupMonitor.Service.Components.Pages
     using Serilog;
     using System.Diagnostics;
     
-    [Authorize]
-    [Route("/config")]
     public partial class ConfigurationsPage : ComponentBase, IDisposable
     {
         /// <summary>

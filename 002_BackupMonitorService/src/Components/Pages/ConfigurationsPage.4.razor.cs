@@ -145,7 +145,7 @@ namespace BackupMonitor.Service.Components.Pages
 
         private HubModel _hubEdit = new();
 
-        private (bool? ok, long? ms, string? msg) _hubPingResult = (null, null, null);
+        private (bool? Ok, long? LatencyMs, string? Error) _hubPingResult = (null, null, null);
         
         private OstaloModel _ostaloEdit = new OstaloModel();
 

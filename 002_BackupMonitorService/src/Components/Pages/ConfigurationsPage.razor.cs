@@ -10,8 +10,17 @@ namespace BackupMonitor.Service.Components.Pages
 {
     [Authorize]
     [Route("/config")]
+    [InteractiveServerRenderMode]
     public partial class ConfigurationsPage : ComponentBase, IDisposable
     {
+        /// <summary>
+        /// The page's tabs, forms and pickers run over the server circuit.
+        /// </summary>
+        private sealed class InteractiveServerRenderModeAttribute : RenderModeAttribute
+        {
+            public override IComponentRenderMode Mode => Microsoft.AspNetCore.Components.Web.RenderMode.InteractiveServer;
+        }
+
         // ================= STATE =================
         private bool _changePassword = false;
         /// <summary>
@@ -30,7 +39,7 @@ namespace BackupMonitor.Service.Components.Pages
         /// Null until the first connection test, so the page can show no result instead of a
         /// failure.
         /// </summary>
-        private (bool Success, string Message)? _lastTestResult;
+        private (bool Success, string? Error)? _lastTestResult;
         private bool _isTesting = false;
         /// <summary>
         /// Tells the picker callback to fill the new-configuration form rather than an existing

@@ -1,0 +1,7 @@
+namespace BackupMonitor.Service.Hub
+{
+    public interface IControlHub
+    {
+        Task ReceiveNotification(string message);
+    }
+}

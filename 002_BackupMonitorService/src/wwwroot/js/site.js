@@ -1,0 +1,3 @@
+window.scrollToTop = function (element) {
+    if (element) element.scrollTop = 0;
+};
