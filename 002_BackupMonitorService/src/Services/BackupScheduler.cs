@@ -184,6 +184,9 @@ namespace BackupMonitor.Service.Services
         /// </summary>
         private static async Task<string> DumpAsync(string databasePath, string backupFolder, IEncryptionService encryption)
         {
+            // sqlite3 would create a missing database instead of failing.
+            if (!File.Exists(databasePath))
+                throw new FileNotFoundException($"Baza ne postoji: {databasePath}", databasePath);
             var baseName = Path.Combine(backupFolder, Path.GetFileNameWithoutExtension(databasePath));
             switch (Path.GetExtension(databasePath).ToLowerInvariant())
             {

@@ -6,7 +6,8 @@ namespace BackupMonitor.Service.Services
 {
     /// <summary>
     /// AES with a key fixed in the service, so values stored by one run decrypt in the next. The
-    /// stored form is base64 of the random IV followed by the cipher text.
+    /// stored form is base64 of the random IV followed by the cipher text; null and empty pass
+    /// through unchanged.
     /// </summary>
     public class EncryptionService : IEncryptionService
     {
@@ -14,6 +15,7 @@ namespace BackupMonitor.Service.Services
 
         public string Encrypt(string plainText)
         {
+            if (string.IsNullOrEmpty(plainText)) return plainText;
             using var aes = Aes.Create();
             aes.Key = Key;
             var cipher = aes.EncryptCbc(Encoding.UTF8.GetBytes(plainText), aes.IV);
@@ -22,6 +24,7 @@ namespace BackupMonitor.Service.Services
 
         public string Decrypt(string cipherText)
         {
+            if (string.IsNullOrEmpty(cipherText)) return cipherText;
             var data = Convert.FromBase64String(cipherText);
             using var aes = Aes.Create();
             aes.Key = Key;
