@@ -170,7 +170,7 @@ namespace BackupMonitor.Service.Helper
                     double velicinaDiskaGB = Math.Round(drive.TotalSize / 1024.0 / 1024.0 / 1024.0, 2);
 
                     // System (OS) drive stats (to avoid confusing drive with secondary DB/backup drive)
-                    string systemDriveRoot = Path.GetPathRoot(Environment.SystemDirectory)!; // e.g. "C:\"
+                    string systemDriveRoot = Path.GetPathRoot(Environment.SystemDirectory) ?? Path.GetPathRoot(Environment.CurrentDirectory)!; // e.g. "C:\" (off Windows, the working folder's root)
                     var systemDrive = new DriveInfo(systemDriveRoot);
                     double systemSlobodanProstorDiskaGB = Math.Round(systemDrive.AvailableFreeSpace / 1024.0 / 1024.0 / 1024.0, 2);
                     double systemVelicinaDiskaGB = Math.Round(systemDrive.TotalSize / 1024.0 / 1024.0 / 1024.0, 2);
