@@ -5,6 +5,7 @@ using BackupMonitor.Data.Models;
 using BackupMonitor.Service.Data;
 using BackupMonitor.Service.Helper;
 using BackupMonitor.Service.Interfaces;
+using FluentFTP;
 using Microsoft.EntityFrameworkCore;
 using Renci.SshNet;
 using Serilog;
@@ -196,9 +197,9 @@ namespace BackupMonitor.Service.Services
             try
             {
                 using var response = (FtpWebResponse)await request.GetResponseAsync();
-                // Only 125 (data connection open) and 226 (closing data connection) count as
+                // Only 125 (data connection open), 150 (opening it) and 226 (closing it) count as
                 // success. Other codes return the server's status text.
-                bool success = response.StatusCode == FtpStatusCode.OpeningData || response.StatusCode == FtpStatusCode.ClosingData;
+                bool success = response.StatusCode == FtpStatusCode.DataAlreadyOpen || response.StatusCode == FtpStatusCode.OpeningData || response.StatusCode == FtpStatusCode.ClosingData;
                 return (success, success ? null : response.StatusDescription);
             }
             catch (WebException ex) when (ex.Response is FtpWebResponse errorResponse)
@@ -215,8 +216,20 @@ namespace BackupMonitor.Service.Services
             // ServicePointManager elsewhere in the process.
             ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(ValidateServerCertificate);
 
-            // isImplicit only changes the URI scheme. Both modes set EnableSsl.
-            var request = (FtpWebRequest)WebRequest.Create(new Uri($"ftp{(isImplicit ? "s" : "")}://{ftpAddress}:{port}"));
+            // FtpWebRequest knows no implicit FTPS (ftps:// is not a scheme it takes), so that mode
+            // goes through FluentFTP with the same certificate rule; its errors reach the caller.
+            if (isImplicit)
+            {
+                await using var client = new AsyncFtpClient(ftpAddress, username, password, port);
+                client.Config.EncryptionMode = FtpEncryptionMode.Implicit;
+                client.Config.ConnectTimeout = _defaultTimeout;
+                client.ValidateCertificate += (_, e) => e.Accept = ValidateServerCertificate(client, e.Certificate, e.Chain, e.PolicyErrors);
+                await client.Connect();
+                await client.GetListing("/");
+                return (true, null);
+            }
+
+            var request = (FtpWebRequest)WebRequest.Create(new Uri($"ftp://{ftpAddress}:{port}"));
             request.Method = "NLST";
             request.Credentials = new NetworkCredential(username, password);
             request.EnableSsl = true;
@@ -227,7 +240,7 @@ namespace BackupMonitor.Service.Services
             try
             {
                 using var response = (FtpWebResponse)await request.GetResponseAsync();
-                bool success = response.StatusCode == FtpStatusCode.OpeningData || response.StatusCode == FtpStatusCode.ClosingData;
+                bool success = response.StatusCode == FtpStatusCode.DataAlreadyOpen || response.StatusCode == FtpStatusCode.OpeningData || response.StatusCode == FtpStatusCode.ClosingData;
                 return (success, success ? null : response.StatusDescription);
             }
             catch (WebException ex) when (ex.Response is FtpWebResponse errorResponse)

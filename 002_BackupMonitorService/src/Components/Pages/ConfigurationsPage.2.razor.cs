@@ -866,6 +866,13 @@ namespace BackupMonitor.Service.Components.Pages
                 __builder.AddAttribute(569, "b-pyne3c7ntj");
                 __builder.AddContent(570, _ostalo.DatabaseUsername ?? "—");
                 __builder.CloseElement();
+                // Copies the user name to the clipboard (CopyDbUsername); a check mark shows for a moment after.
+                __builder.OpenElement(2420, "button");
+                __builder.AddAttribute(2421, "class", "btn btn-sm btn-outline-secondary py-0");
+                __builder.AddAttribute(2422, "title", "Kopiraj");
+                __builder.AddAttribute(2423, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, CopyDbUsername));
+                __builder.AddMarkupContent(2424, _copiedDbUser ? "<i class=\"bi bi-check2\"></i>" : "<i class=\"bi bi-clipboard\"></i>");
+                __builder.CloseElement();
                 __builder.CloseElement();
                 __builder.CloseElement();
                 __builder.CloseElement();
@@ -1964,6 +1971,22 @@ namespace BackupMonitor.Service.Components.Pages
                 __builder2.AddComponentParameter(1388, "ValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.String>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.String>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => _ostaloEdit.DatabasePassword = __value, _ostaloEdit.DatabasePassword))));
                 __builder2.AddComponentParameter(1389, "ValueExpression", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Linq.Expressions.Expression<System.Func<System.String>>>(() => _ostaloEdit.DatabasePassword));
                 __builder2.CloseComponent();
+                __builder2.CloseElement();
+                __builder2.CloseElement();
+                // gbak's path, chosen with the file picker (IzaberiGbakFajl); backups run it.
+                __builder2.OpenElement(2400, "div");
+                __builder2.AddAttribute(2401, "class", "input-group mt-2");
+                __builder2.AddMarkupContent(2402, "<span class=\"input-group-text\">gbak</span>");
+                __builder2.OpenElement(2403, "input");
+                __builder2.AddAttribute(2404, "class", "form-control");
+                __builder2.AddAttribute(2405, "readonly", true);
+                __builder2.AddAttribute(2406, "value", _ostaloEdit.GbakPath);
+                __builder2.CloseElement();
+                __builder2.OpenElement(2407, "button");
+                __builder2.AddAttribute(2408, "type", "button");
+                __builder2.AddAttribute(2409, "class", "btn btn-primary");
+                __builder2.AddAttribute(2410, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, IzaberiGbakFajl));
+                __builder2.AddMarkupContent(2411, "<b>...</b>");
                 __builder2.CloseElement();
                 __builder2.CloseElement();
                 __builder2.CloseElement();
