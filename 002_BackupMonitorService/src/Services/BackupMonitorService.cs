@@ -7,7 +7,7 @@ namespace BackupMonitor.Service.Services
     /// <summary>
     /// Sets the service's links going once the application listens: the internal link to its own
     /// control hub (which carries the agent's version back), one hub link per active
-    /// configuration, and the update check, whose download is handed to the agent.
+    /// configuration, and the update check, whose download is handed to the agent once it answers.
     /// </summary>
     public class BackupMonitorService(SignalRHubService signalRHubService, InternalSignalRHubService internalHubService, IHostApplicationLifetime lifetime) : BackgroundService
     {
@@ -24,18 +24,25 @@ namespace BackupMonitor.Service.Services
                     Globalne.AgentVerzija = poruka["agentversion@".Length..];
             });
 
+            string? update = null;
             if (Globalne.Hub != null)
             {
                 await signalRHubService.InitializeAllConnectionsAsync();
 
-                var update = await signalRHubService.CheckForUpdateAsync();
-                if (update.Downloaded)
-                    await SendToControlAsync($"update@{update.FileName}");
+                var checker = await signalRHubService.CheckForUpdateAsync();
+                if (checker.Downloaded)
+                    update = $"update@{checker.FileName}";
             }
 
-            // The agent may connect after the service, so its version is asked for again each minute.
+            // The agent may connect after the service, so its version is asked for each minute, and
+            // a downloaded update goes out once the agent has answered.
             while (!stoppingToken.IsCancellationRequested)
             {
+                if (update != null && !string.IsNullOrEmpty(Globalne.AgentVerzija))
+                {
+                    await SendToControlAsync(update);
+                    update = null;
+                }
                 await SendToControlAsync("agentversion");
                 await Task.Delay(TimeSpan.FromMinutes(1), stoppingToken);
             }
