@@ -4,7 +4,6 @@ using BackupMonitor.Service.Data;
 using BackupMonitor.Service.Helper;
 using BackupMonitor.Service.Hub;
 using BackupMonitor.Service.Interfaces;
-using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.EntityFrameworkCore;
 using Serilog;
 

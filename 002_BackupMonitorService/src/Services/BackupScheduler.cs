@@ -24,7 +24,7 @@ namespace BackupMonitor.Service.Services
     public class BackupScheduler(IServiceScopeFactory scopeFactory) : BackgroundService, IBackupScheduler
     {
         private static readonly TimeSpan CoolDown = TimeSpan.FromMinutes(2);
-        private readonly ConcurrentDictionary<int, Task> _running = new();
+        private readonly ConcurrentDictionary<int, byte> _running = new();
         private readonly ConcurrentDictionary<int, DateTime> _finishedUtc = new();
 
         public bool IsRunning(int backupModelId) => _running.ContainsKey(backupModelId);
@@ -33,10 +33,10 @@ namespace BackupMonitor.Service.Services
         {
             if (_finishedUtc.TryGetValue(backupModelId, out var finished) && DateTime.UtcNow - finished < CoolDown)
                 return Task.FromResult(false);
-            if (!_running.TryAdd(backupModelId, Task.CompletedTask))
+            if (!_running.TryAdd(backupModelId, 0))
                 return Task.FromResult(false);
 
-            _running[backupModelId] = Task.Run(async () =>
+            _ = Task.Run(async () =>
             {
                 try { await RunAsync(backupModelId); }
                 finally
