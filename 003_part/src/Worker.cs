@@ -167,12 +167,14 @@ public class Worker : Microsoft.Extensions.Hosting.BackgroundService
 
     public override async Task StopAsync(CancellationToken cancellationToken)
     {
+        // The base StopAsync cancels stoppingToken before the connection is stopped, so once it is
+        // closed the Closed handler sees cancellation and does not retry.
+        await base.StopAsync(cancellationToken);
+
         try
         {
             if (_connection is not null)
             {
-                // The connection is stopped before the base StopAsync cancels stoppingToken. Once
-                // it is closed, the Closed handler sees cancellation and does not retry.
                 await _connection.StopAsync();
                 await _connection.DisposeAsync();
             }
@@ -181,8 +183,6 @@ public class Worker : Microsoft.Extensions.Hosting.BackgroundService
         {
             Log.Warning(ex, "Greška pri gašenju SignalR konekcije.");
         }
-
-        await base.StopAsync(cancellationToken);
     }
 
     private static string GetAgentVersionString()
@@ -756,15 +756,16 @@ public class Worker : Microsoft.Extensions.Hosting.BackgroundService
                 if (!File.Exists(path))
                     return true;
 
+                // The read-only attribute is cleared first, because both the read-write open and
+                // File.Delete throw UnauthorizedAccessException on read-only files.
+                try { File.SetAttributes(path, FileAttributes.Normal); } catch { }
+
                 // Attempt exclusive open to ensure no lock
                 using (var fs = new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
                 {
                     // opened exclusively - just close it
                 }
 
-                // The read-only attribute is cleared first, because File.Delete throws
-                // UnauthorizedAccessException on read-only files.
-                try { File.SetAttributes(path, FileAttributes.Normal); } catch { }
                 File.Delete(path);
                 return true;
             }

@@ -2,8 +2,9 @@
 // a server that commands many clients and is not rebuilt here). It does, with real state, only what
 // the service calls:
 //   POST api/authentication/ClientLogin/   a fresh token for a client key it was given, else 401
-//   SignalR hub at /{HubName}              only for its tokens; logs the backup events
-//   POST api/clients/updateclientinfo/     logs the client info
+//   SignalR hub at /{HubName}              only for its tokens; logs the backup events and keeps
+//                                          which client keys are connected
+//   POST api/clients/updateclientinfo/     logs and keeps the client info
 //   GET  api/update/latest                 the highest <version>.zip in UpdateFolder, served at
 //                                          GET api/update/download/{file}
 // Settings (appsettings or command line): ClientKeys (list of GUIDs), HubName, UpdateFolder, Urls.
@@ -17,6 +18,8 @@ namespace BackupMonitor.Stubs.CentralHub;
 
 public static class HubStub
 {
+    public static ConcurrentQueue<ClientUpdateDto> ClientInfos { get; } = new();
+
     public static void Main(string[] args) => Build(args).Run();
 
     public static WebApplication Build(string[] args)
@@ -59,6 +62,7 @@ public static class HubStub
         app.MapPost("/api/clients/updateclientinfo/", (ClientUpdateDto info) =>
         {
             log.LogInformation("Client info {Client}: {Info}", info.ClientId, JsonSerializer.Serialize(info));
+            ClientInfos.Enqueue(info);
             return Results.Ok();
         });
 
@@ -94,6 +98,23 @@ public class ClientTokens : ConcurrentDictionary<string, Guid>
 public class BackupHub(ClientTokens tokens, ILogger<BackupHub> log) : Hub
 {
     public static ConcurrentQueue<(Guid ClientKey, string Method, JsonElement Envelope)> Received { get; } = new();
+
+    /// <summary>
+    /// Live connections by connection id, with their client key.
+    /// </summary>
+    public static ConcurrentDictionary<string, Guid> Connected { get; } = new();
+
+    public override Task OnConnectedAsync()
+    {
+        Connected[Context.ConnectionId] = tokens.GetValueOrDefault(ClientTokens.Of(Context.GetHttpContext()!));
+        return Task.CompletedTask;
+    }
+
+    public override Task OnDisconnectedAsync(Exception? exception)
+    {
+        Connected.TryRemove(Context.ConnectionId, out _);
+        return Task.CompletedTask;
+    }
 
     private Task Keep(string method, JsonElement envelope)
     {

@@ -10,7 +10,7 @@ namespace BackupMonitor.Tests;
 /// </summary>
 public class ServiceFactory : WebApplicationFactory<Program>
 {
-    public string DatabasePath { get; } = Path.Combine(Path.GetTempPath(), $"bm-test-{Guid.NewGuid():N}.db");
+    public string DatabasePath { get; init; } = Path.Combine(Path.GetTempPath(), $"bm-test-{Guid.NewGuid():N}.db");
 
     protected override void ConfigureWebHost(IWebHostBuilder builder) =>
         builder.UseSetting("ConnectionStrings:DefaultConnection", $"Data Source={DatabasePath}");

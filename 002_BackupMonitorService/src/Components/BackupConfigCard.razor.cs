@@ -141,6 +141,7 @@ namespace BackupMonitor.Service.Components
         /// Both functions are defined only if not yet present (the || guard). Rendering the card
         /// many times keeps the first definition instead of redefining it.
         /// </summary>
+
         private const string ScriptMarkup = "<script b-yveff1rda9>\r\n    window.bkpScrollToBottom = window.bkpScrollToBottom || function (el) {\r\n      try { if (el) { el.scrollTop = el.scrollHeight; } } catch (e) { }\r\n    };\r\n    \r\n    window.bkpOpenFileOrFolder = window.bkpOpenFileOrFolder || function (path) {\r\n        try {\r\n            if (!path) return;\r\n            // Build file:// URI safely\r\n            var normalized = path.replace(/\\\\/g, '/');\r\n            // If it's a Windows drive path like C:\\..., ensure we get file:///C:/...\r\n            var uri = 'file:///' + normalized.replace(/^([A-Za-z]):\\//, '$1:/');\r\n            var opened = window.open(encodeURI(uri), '_blank');\r\n\r\n            if (!opened || opened.closed || typeof opened.closed === 'undefined') {\r\n                // Likely blocked by browser policy — copy path to clipboard as fallback\r\n                if (navigator.clipboard && navigator.clipboard.writeText) {\r\n                    navigator.clipboard.writeText(path).catch(function(){});\r\n                }\r\n                alert('Browser blocked opening File Explorer. The path has been copied to clipboard:\\n' + path);\r\n            }\r\n        } catch (e) {\r\n            try {\r\n                if (navigator.clipboard && navigator.clipboard.writeText) {\r\n                    navigator.clipboard.writeText(path).catch(function(){});\r\n                }\r\n            } catch (_) {}\r\n            alert('Cannot open File Explorer. The path has been copied to clipboard:\\n' + path);\r\n        }\r\n    };\r\n</script>";
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -2466,8 +2467,15 @@ namespace BackupMonitor.Service.Components
                 _restorePercent = 20;
                 AppendRestoreLog("Ekstrakcija završena.");
 
+                // Only files that this archive holds are looked at below, so leftovers of an
+                // earlier restore in the same folder are never picked.
+                HashSet<string> extracted;
+                using (var archive = ZipFile.OpenRead(zipPath))
+                    extracted = archive.Entries.Select(e => Path.GetFullPath(Path.Combine(restoredFolder, e.FullName))).ToHashSet();
+
                 // 2) Dump 
                 var dumpFile = Directory.EnumerateFiles(restoredFolder, "*.fbk", SearchOption.AllDirectories)
+                    .Where(extracted.Contains)
                     .OrderByDescending(p => new FileInfo(p).LastWriteTimeUtc)
                     .FirstOrDefault();
 
@@ -2549,6 +2557,7 @@ namespace BackupMonitor.Service.Components
                     .Where(p => Path.GetExtension(p).Equals(".db", StringComparison.OrdinalIgnoreCase)
                              || Path.GetExtension(p).Equals(".sqlite", StringComparison.OrdinalIgnoreCase)
                              || Path.GetExtension(p).Equals(".sqlite3", StringComparison.OrdinalIgnoreCase))
+                    .Where(extracted.Contains)
                     .OrderByDescending(p => new FileInfo(p).LastWriteTimeUtc)
                     .FirstOrDefault();
 
@@ -2566,6 +2575,7 @@ namespace BackupMonitor.Service.Components
                     // A .sql dump is checked only after no database file was found, so an archive
                     // holding both reports the database file.
                     var sqlDump = Directory.EnumerateFiles(restoredFolder, "*.sql", SearchOption.AllDirectories)
+                        .Where(extracted.Contains)
                         .OrderByDescending(p => new FileInfo(p).LastWriteTimeUtc)
                         .FirstOrDefault();
 
@@ -3084,7 +3094,7 @@ namespace BackupMonitor.Service.Components
                     Arguments = args,
                     UseShellExecute = true
                 };
-                Process.Start(psi);
+                Process.Start(psi)?.Dispose();
             }
             catch (Exception ex)
             {

@@ -1,4 +1,5 @@
 using BackupMonitor.Data.Models;
+using BackupMonitor.Data.Utils;
 using BackupMonitor.Service.Interfaces;
 using BackupMonitor.Service.Models;
 using Microsoft.EntityFrameworkCore;
@@ -51,7 +52,7 @@ namespace BackupMonitor.Service.Data
             {
                 Id = 1,
                 Username = "admin",
-                Password = sh.Encrypt("<ADMIN_PASSWORD>"),
+                Password = new PasswordHasher().Hash("<ADMIN_PASSWORD>"),
                 Role = "Admin"
             });
 

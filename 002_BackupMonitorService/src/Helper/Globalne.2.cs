@@ -66,7 +66,8 @@ namespace BackupMonitor.Service.Helper
         }
 
         /// <summary>
-        /// A plain List with no locking, unlike the per-label ConcurrentQueue store.
+        /// A plain List, unlike the per-label ConcurrentQueue store, so it is changed only under a
+        /// lock on itself.
         /// </summary>
         public static List<string> _poruke = new List<string>();
         public static event Action OnPorukeChanged;
@@ -76,9 +77,12 @@ namespace BackupMonitor.Service.Helper
             poruka = $"{DateTime.Now:dd.MM.yyyy HH:mm:ss} - {poruka}";
             // Newest first; at most MaxGlobalPoruke (4) entries are kept, so the fifth insert
             // drops the oldest, which sits at the end.
-            _poruke.Insert(0, poruka);
-            if (_poruke.Count > MaxGlobalPoruke)
-                _poruke.RemoveAt(_poruke.Count - 1);
+            lock (_poruke)
+            {
+                _poruke.Insert(0, poruka);
+                if (_poruke.Count > MaxGlobalPoruke)
+                    _poruke.RemoveAt(_poruke.Count - 1);
+            }
             OnPorukeChanged?.Invoke();
         }
 
@@ -150,7 +154,7 @@ namespace BackupMonitor.Service.Helper
         /// </summary>
         public static void ClearSvePoruke()
         {
-            _poruke.Clear();
+            lock (_poruke) _poruke.Clear();
             PorukeByLabel.Clear();
             OnPorukeChanged?.Invoke();
         }

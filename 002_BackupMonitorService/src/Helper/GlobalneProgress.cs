@@ -145,10 +145,10 @@ public static class GlobalneProgress
                 int parts = SubPartsCount(s);
                 if (parts > 0)
                 {
-                    // SubOrder ranks Dump 1, Zip 2, Upload 3 regardless of which sub-stages the
-                    // step supports, so with Dump off and Zip on, reaching Zip (order 2) caps at
-                    // parts 2 and counts as fully reached; Min keeps the fraction at most 1.
-                    var reachedOrder = Math.Min(SubOrder(s.LastReachedSub), parts);
+                    // Only the sub-stages the step supports are counted, so with Dump off,
+                    // reaching Zip is part 1 of Zip and Upload.
+                    var reachedOrder = new[] { (s.SupportsDump, 1), (s.SupportsZip, 2), (s.SupportsUpload, 3) }
+                        .Count(x => x.Item1 && x.Item2 <= SubOrder(s.LastReachedSub));
                     // A running step never counts as whole: with three parts and Upload reached,
                     // 3/3 is clamped to 0.999, so the run shows 100 only once every step is Done
                     // or Skipped.

@@ -242,7 +242,8 @@ namespace BackupMonitor.Service.Helper
                             // FIRST 20 rows, so BROJ_RACUNA never exceeds 20 even when more are
                             // unsent. With no rows, MIN gives NULL and LIST gives NULL, which
                             // makes the whole '[' || ... || ']' NULL; the C# side then falls back
-                            // to 2000-01-01 and "[]".
+                            // to 2000-01-01 and "[]". Quotes, backslashes and line breaks in
+                            // the texts are escaped, so the list stays valid JSON.
                             var result = await fb.QueryFirstOrDefaultAsync(@"SELECT COUNT(*) AS BROJ_RACUNA, MIN(VREME_IZDAVANJA) AS NAJSTARIJI_DATUM,
                      '[' || 
                           LIST(
@@ -256,16 +257,16 @@ namespace BackupMonitor.Service.Helper
                                     ELSE 'nepoznat'
                                END
                                || '"",' ||
-                               '""broj računa"":""' || COALESCE(BROJ_RACUNA,'') || '"",' ||
+                               '""broj računa"":""' || REPLACE(REPLACE(REPLACE(REPLACE(COALESCE(BROJ_RACUNA,''), '\', '\\'), '""', '\""'), ASCII_CHAR(13), '\r'), ASCII_CHAR(10), '\n') || '"",' ||
                                '""iznos računa"":' || CAST(CAST(IZNOS_RACUNA AS NUMERIC(18,2)) AS VARCHAR(20)) || ',' ||
                                '""vreme izdavanja"":""' || CAST(VREME_IZDAVANJA AS VARCHAR(24)) || '"",' ||
-                               '""greška"":""' || COALESCE(CAST(GRESKA AS VARCHAR(1000)), '') || '""' ||
+                               '""greška"":""' || REPLACE(REPLACE(REPLACE(REPLACE(COALESCE(CAST(GRESKA AS VARCHAR(1000)), ''), '\', '\\'), '""', '\""'), ASCII_CHAR(13), '\r'), ASCII_CHAR(10), '\n') || '""' ||
                                CASE 
-                                    WHEN GOST IS NOT NULL AND GOST <> '' THEN ',' || '""gost"":""' || GOST || '""'
+                                    WHEN GOST IS NOT NULL AND GOST <> '' THEN ',' || '""gost"":""' || REPLACE(REPLACE(REPLACE(REPLACE(GOST, '\', '\\'), '""', '\""'), ASCII_CHAR(13), '\r'), ASCII_CHAR(10), '\n') || '""'
                                ELSE ''
                                END ||
                                CASE 
-                                    WHEN SOBA IS NOT NULL AND SOBA <> '' THEN ',' || '""soba"":""' || SOBA || '""'
+                                    WHEN SOBA IS NOT NULL AND SOBA <> '' THEN ',' || '""soba"":""' || REPLACE(REPLACE(REPLACE(REPLACE(SOBA, '\', '\\'), '""', '\""'), ASCII_CHAR(13), '\r'), ASCII_CHAR(10), '\n') || '""'
                                ELSE ''
                                END ||
                                '}',
@@ -280,7 +281,7 @@ namespace BackupMonitor.Service.Helper
                           ORDER BY VREME_IZDAVANJA
                           ) t;");
 
-                            NefiskalizovaniRacuni = result?.BROJ_RACUNA ?? 0;
+                            NefiskalizovaniRacuni = Convert.ToInt32(result?.BROJ_RACUNA ?? 0);
                             DatumNefiskalizovaniOd = result?.NAJSTARIJI_DATUM ?? new DateTime(2000, 1, 1);
                             jsonPodaci = result?.JSON_PODACI ?? "[]";
                         }
@@ -353,7 +354,7 @@ namespace BackupMonitor.Service.Helper
                     };
 
                     // Global Hub base address (configured at startup from Globalne.Hub)
-                    Http.BaseAddress = Globalne.Hub.KoristiPort ? new Uri($"{Globalne.Hub.HubAddress}:{Globalne.Hub.HubPort}/") : new Uri(Globalne.Hub.HubAddress + "/");
+                    Http.BaseAddress = Globalne.Hub.KoristiPort ? new Uri($"{Globalne.Hub.HubAddress.TrimEnd('/')}:{Globalne.Hub.HubPort}/") : new Uri(Globalne.Hub.HubAddress.TrimEnd('/') + "/");
 
                     // Send as JSON to the hub (endpoint expects ClientUpdateRequest)
                     var response = await Http.PostAsJsonAsync("api/clients/updateclientinfo/", request);
@@ -466,14 +467,14 @@ namespace BackupMonitor.Service.Helper
             // Try to parse full version first
             if (Version.TryParse(value, out var parsed))
             {
-                return parsed.ToString(3); // Major.Minor.Build
+                return $"{parsed.Major}.{parsed.Minor}.{Math.Max(parsed.Build, 0)}"; // Major.Minor.Build, "1.2" -> "1.2.0"
             }
 
             // Fallback: extract numeric parts manually
             var match = Regex.Match(value, @"\d+(\.\d+){0,3}");
             if (match.Success && Version.TryParse(match.Value, out parsed))
             {
-                return parsed.ToString(3);
+                return $"{parsed.Major}.{parsed.Minor}.{Math.Max(parsed.Build, 0)}";
             }
 
             return null;
@@ -675,7 +676,7 @@ namespace BackupMonitor.Service.Helper
                         if (rotation == 0)
                         {
                             if (!string.IsNullOrWhiteSpace(mediaType) || !string.IsNullOrWhiteSpace(model))
-                                return GuessFromText(model, mediaType, iface, "SSD"); // default za "ne-HDD" tekstove
+                                return GuessFromText(model, mediaType, iface, "Unknown"); // bez RotationRate tekst ne razlikuje HDD od SSD
                         }
 
                         if (rotation > 0)

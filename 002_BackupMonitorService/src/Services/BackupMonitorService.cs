@@ -48,6 +48,16 @@ namespace BackupMonitor.Service.Services
             }
         }
 
+        /// <summary>
+        /// The links are stopped with the application, so none keeps restarting after it.
+        /// </summary>
+        public override async Task StopAsync(CancellationToken cancellationToken)
+        {
+            await internalHubService.StopAsync();
+            await signalRHubService.StopAllConnectionsAsync();
+            await base.StopAsync(cancellationToken);
+        }
+
         private async Task SendToControlAsync(string poruka)
         {
             try

@@ -15,8 +15,9 @@ namespace BackupMonitor.Service.Services
             _dbContext = dbContext;
         }
         /// <summary>
-        /// Results are ordered by Id, and any error yields an empty list, so callers never receive
-        /// null.
+        /// Results are ordered by Id. An error yields the shared list last loaded (empty when there
+        /// is none), so callers never receive null and a refresh that fails keeps the monitored
+        /// configurations.
         /// </summary>
         public async Task<List<ConfigurationModel>> GetConfigurations()
         {
@@ -27,8 +28,8 @@ namespace BackupMonitor.Service.Services
             }
             catch (Exception ex)
             {
-                Log.Information("CongigurationService - GetConfigurations, greška pri dobijanju konfiguracija: {Message}", ex.Message);
-                return new List<ConfigurationModel>();
+                Log.Error("CongigurationService - GetConfigurations, greška pri dobijanju konfiguracija: {Message}", ex.Message);
+                return Globalne.Configurations ?? new List<ConfigurationModel>();
             }
         }
         public async Task<ConfigurationModel> UpdateConfigurations(ConfigurationModel configuration)

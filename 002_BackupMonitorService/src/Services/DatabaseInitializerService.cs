@@ -33,8 +33,10 @@ namespace BackupMonitor.Service.Services
                 Log.Information("   ⏳ Kreiranje baze (ako ne postoji)...");
 
                 // Creates the database from the current model only when it does not exist. Tables
-                // in an existing database are not altered.
+                // in an existing database are altered only by the schema upgrade below.
                 await dbContext.Database.EnsureCreatedAsync();
+                await EnsureStatusTableAsync(dbContext);
+                await RunSchemaUpgradeAsync(dbContext);
 
                 Log.Information("   ⏳ Učitavanje konfiguracionih parametara...");
                 // 🔧 2) Standardno učitavanje konfiguracija
@@ -296,7 +298,8 @@ WHERE NOT EXISTS(SELECT 1 FROM Status);");
         /// <summary>
         /// Returns true only when BackupModelId was present, so a table already in the new shape
         /// leaves the stored version unchanged. The column is removed by renaming the table,
-        /// copying the rows into a fresh table and dropping the old one.
+        /// copying the rows into a fresh table and dropping the old one. EF keeps BackupTimeModel
+        /// rows in the BackupTimes table.
         /// </summary>
         private async Task<bool> UpgradeSqlite_V1_EnsureBackupTimeModelFixAsync(AppDbContext db)
         {
@@ -305,8 +308,8 @@ WHERE NOT EXISTS(SELECT 1 FROM Status);");
                 await conn.OpenAsync();
 
             // Proveri da li postoji kolona BackupModelId
-            bool hasOld = await ColumnExistsSqliteAsync(conn, "BackupTimeModel", "BackupModelId");
-            bool hasNew = await ColumnExistsSqliteAsync(conn, "BackupTimeModel", "BackupId");
+            bool hasOld = await ColumnExistsSqliteAsync(conn, "BackupTimes", "BackupModelId");
+            bool hasNew = await ColumnExistsSqliteAsync(conn, "BackupTimes", "BackupId");
 
             if (!hasOld)
             {
@@ -320,10 +323,10 @@ WHERE NOT EXISTS(SELECT 1 FROM Status);");
                               BEGIN TRANSACTION;
 
                               -- Preimenuj postojeću tabelu
-                              ALTER TABLE BackupTimeModel RENAME TO BackupTimeModel_old;
+                              ALTER TABLE BackupTimes RENAME TO BackupTimes_old;
 
                               -- Nova tabela bez kolone BackupModelId
-                              CREATE TABLE BackupTimeModel (
+                              CREATE TABLE BackupTimes (
                               Id        INTEGER PRIMARY KEY AUTOINCREMENT,
                               Time      TEXT NOT NULL,
                               BackupId  INTEGER NOT NULL,
@@ -331,29 +334,29 @@ WHERE NOT EXISTS(SELECT 1 FROM Status);");
                               );
 
                               -- Prebaci podatke
-                              INSERT INTO BackupTimeModel (Id, Time, BackupId)
+                              INSERT INTO BackupTimes (Id, Time, BackupId)
                               SELECT 
                               Id,
                               Time,
-                              CASE 
+                              " + (hasNew ? @"CASE 
                               WHEN BackupId IS NOT NULL THEN BackupId
                               ELSE BackupModelId
-                              END AS BackupId
-                              FROM BackupTimeModel_old
-                              WHERE (BackupId IS NOT NULL OR BackupModelId IS NOT NULL);
+                              END" : "BackupModelId") + @" AS BackupId
+                              FROM BackupTimes_old
+                              WHERE (" + (hasNew ? "BackupId IS NOT NULL OR " : "") + @"BackupModelId IS NOT NULL);
 
                               -- Ukloni duplikate (zadrži prvi po (BackupId, Time))
-                              DELETE FROM BackupTimeModel
+                              DELETE FROM BackupTimes
                               WHERE rowid NOT IN (
-                              SELECT MIN(rowid) FROM BackupTimeModel GROUP BY BackupId, Time
+                              SELECT MIN(rowid) FROM BackupTimes GROUP BY BackupId, Time
                               );
 
                               -- Indeksi
-                              CREATE INDEX IF NOT EXISTS IX_BackupTimeModel_BackupId ON BackupTimeModel(BackupId);
-                              CREATE UNIQUE INDEX IF NOT EXISTS UX_BackupTimeModel_BackupId_Time ON BackupTimeModel(BackupId, Time);
+                              CREATE INDEX IF NOT EXISTS IX_BackupTimeModel_BackupId ON BackupTimes(BackupId);
+                              CREATE UNIQUE INDEX IF NOT EXISTS UX_BackupTimeModel_BackupId_Time ON BackupTimes(BackupId, Time);
 
                               -- Stara tabela više nije potrebna
-                              DROP TABLE BackupTimeModel_old;
+                              DROP TABLE BackupTimes_old;
 
                               COMMIT;
                               PRAGMA foreign_keys = ON;");

@@ -15,6 +15,7 @@ namespace BackupMonitor.Service.Services
         /// SubscribeToEvent all tolerate null and do nothing.
         /// </summary>
         public HubConnection _internalHubConnection;
+        private bool _stopRequested;
         private HubConnectionState _internalConnectionState = HubConnectionState.Disconnected;
 
         public HubConnectionState InternalConnectionState
@@ -32,7 +33,7 @@ namespace BackupMonitor.Service.Services
 
         /// <summary>
         /// Returns true once handlers are attached even if the first start failed, because
-        /// StartAsync logs its own errors instead of throwing.
+        /// StartAsync logs its own errors instead of throwing and tries again after five seconds.
         /// </summary>
         public async Task<bool> InitializeConnectionAsync()
         {
@@ -48,8 +49,9 @@ namespace BackupMonitor.Service.Services
                 _internalHubConnection = new HubConnectionBuilder().WithUrl(hubUrl)
                                                       .WithAutomaticReconnect().Build();
 
-                // Closed fires when a stop or a failed reconnect ends the connection; this retries
-                // once after five seconds, and if that start fails there is no further retry.
+                // Closed fires when a stop or a failed reconnect ends the connection; after a
+                // failed reconnect this starts it again five seconds later, and a start that fails
+                // tries again after another five seconds. A stop asked for with StopAsync holds.
                 _internalHubConnection.Closed += async error =>
                 {
                     Log.Warning("   ⚠ Interna SignalR konekcija... DISKONEKTOVANA");
@@ -59,7 +61,7 @@ namespace BackupMonitor.Service.Services
                     await Task.Delay(5000);
                     // StartAsync returns early unless the state is Disconnected, so it cannot
                     // double-start.
-                    await StartAsync();
+                    if (!_stopRequested) await StartAsync();
                 };
 
                 _internalHubConnection.Reconnecting += error =>
@@ -103,6 +105,7 @@ namespace BackupMonitor.Service.Services
                 if (_internalHubConnection == null || _internalHubConnection.State != HubConnectionState.Disconnected)
                     return;
 
+                _stopRequested = false;
                 await _internalHubConnection.StartAsync();
                 Log.Information("   ✅ Interna SignalR konekcija... KONEKTOVANA");
                 InternalConnectionState = HubConnectionState.Connected;
@@ -111,6 +114,11 @@ namespace BackupMonitor.Service.Services
             {
                 Log.Error("    ❌ Greška prilikom startovanja Interne SignalR konekcije: {Message}", ex.Message);
                 Log.Error("    Stack Trace: {StackTrace}", ex.StackTrace);
+                _ = Task.Run(async () =>
+                {
+                    await Task.Delay(5000);
+                    if (!_stopRequested) await StartAsync();
+                });
             }
         }
 
@@ -118,10 +126,12 @@ namespace BackupMonitor.Service.Services
         {
             try
             {
+                // Set first, so a restart still waiting is called off as well; the Closed that a
+                // stop raises then leaves the connection down.
+                _stopRequested = true;
                 if (_internalHubConnection == null || _internalHubConnection.State == HubConnectionState.Disconnected)
                     return;
 
-                // A stop also raises Closed, which schedules a restart five seconds later.
                 await _internalHubConnection.StopAsync();
                 InternalConnectionState = HubConnectionState.Disconnected;
             }

@@ -39,6 +39,12 @@ namespace BackupMonitor.Service.Services
 
             public ConcurrentQueue<string> Messages { get; } = new();
 
+            /// <summary>
+            /// Set by StopAsync and cleared by StartAsync; the Closed handler does not restart a
+            /// connection that was stopped on purpose.
+            /// </summary>
+            internal bool StopRequested { get; set; }
+
             public event Action<ClientConnection, HubConnectionState>? ConnectionStateChanged;
 
             internal Action<ClientConnection, HubConnectionState>? OnAnyConnectionStateChanged;
@@ -151,6 +157,7 @@ namespace BackupMonitor.Service.Services
 
                 if (con.HubConnection.State != HubConnectionState.Disconnected) return;
 
+                con.StopRequested = false;
                 // Prvo pokušaj WS-direct (ako je već prvi build bio drugačije podešen, ovde ne menjamo ništa)
                 Serilog.Log.Debug("   - StartAsync: pokušavam Start (mode=WS-direct), URL={Url}", BuildHubUrl());
                 await con.HubConnection.StartAsync();
@@ -318,20 +325,24 @@ namespace BackupMonitor.Service.Services
             hub.ServerTimeout = TimeSpan.FromSeconds(60);
             hub.KeepAliveInterval = TimeSpan.FromSeconds(20);
 
-            // Prati promene konekcije
-            clientConn.ConnectionStateChanged += (conn, state) =>
-            {
-                AnyConnectionStateChanged?.Invoke(conn, state);
-            };
+            // Prati promene konekcije (a fallback wires the same clientConn again, so the handler is
+            // removed first and stays subscribed once)
+            clientConn.ConnectionStateChanged -= RaiseAnyConnectionStateChanged;
+            clientConn.ConnectionStateChanged += RaiseAnyConnectionStateChanged;
 
-            // Closed -> attempt restart
+            // Closed -> attempt restart, again after each failed start, unless the connection was
+            // stopped on purpose or is no longer in Connections
             hub.Closed += async (error) =>
             {
                 Log.Warning("   ⚠ SignalR konekcija (" + clientConn.Configuration.Label + ")... DISKONEKTOVANA");
                 clientConn.ConnectionState = HubConnectionState.Disconnected;
 
-                await Task.Delay(Globalne.Hub.AutoReconnectDelay * 1000);
-                await StartAsync(clientConn);
+                do
+                {
+                    await Task.Delay(Globalne.Hub.AutoReconnectDelay * 1000);
+                    if (clientConn.StopRequested || !Connections.Contains(clientConn)) return;
+                    await StartAsync(clientConn);
+                } while (clientConn.ConnectionState != HubConnectionState.Connected);
             };
 
             // Reconnecting / Reconnected event handlers (informativni)
@@ -349,6 +360,9 @@ namespace BackupMonitor.Service.Services
                 return Task.CompletedTask;
             };
         }
+
+        private void RaiseAnyConnectionStateChanged(ClientConnection conn, HubConnectionState state) =>
+            AnyConnectionStateChanged?.Invoke(conn, state);
 
         private async Task<string> AuthenticateAndGetToken(ConfigurationModel config)
         {
@@ -376,8 +390,8 @@ namespace BackupMonitor.Service.Services
             httpClient.DefaultVersionPolicy = System.Net.Http.HttpVersionPolicy.RequestVersionOrLower;
 
             var url = Globalne.Hub.KoristiPort
-                ? $"{Globalne.Hub.HubAddress}:{Globalne.Hub.HubPort}/"
-                : Globalne.Hub.HubAddress + "/";
+                ? $"{Globalne.Hub.HubAddress.TrimEnd('/')}:{Globalne.Hub.HubPort}/"
+                : Globalne.Hub.HubAddress.TrimEnd('/') + "/";
 
             // Main endpoint sa API ključem (data.Key je popunjen)
             try
@@ -469,6 +483,7 @@ namespace BackupMonitor.Service.Services
             {
                 if (con == null) return;
 
+                con.StopRequested = true;
                 if (con.ConnectionState == HubConnectionState.Disconnected) return;
 
                 await con.HubConnection.StopAsync();

@@ -22,6 +22,8 @@ namespace BackupMonitor.Service.Services
 			};
 
 			using var proc = System.Diagnostics.Process.Start(psi)!;
+			// Cancelling kills the dump, so it does not keep running after the method throws.
+			using var kill = ct.Register(() => { try { proc.Kill(true); } catch { } });
 			using var outFile = File.CreateText(outputSqlFile);
 
 			// async streaming output (no giant string buffer)

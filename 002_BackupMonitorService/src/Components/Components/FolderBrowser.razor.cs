@@ -92,7 +92,11 @@ public class FolderBrowser : ComponentBase
         CurrentPath = null;
     }
 
-    private void LoadFolders(string path)
+    /// <summary>
+    /// A folder or drive that cannot be read leaves the current list and path as they were and
+    /// gives false.
+    /// </summary>
+    private bool LoadFolders(string path)
     {
         try
         {
@@ -107,19 +111,20 @@ public class FolderBrowser : ComponentBase
             // The trailing backslash is trimmed, so a drive top such as "D:\" is stored as "D:",
             // which IsDriveRoot recognises.
             CurrentPath = dir.FullName.TrimEnd('\\');
+            return true;
         }
         catch
         {
-            Folders = new List<DirectoryInfo>();
+            return false;
         }
     }
 
     private async Task SelectFolder(string path)
     {
         // The folder is loaded before the callback, so its contents are ready when the parent
-        // reacts.
-        LoadFolders(path);
-        await OnFolderSelected.InvokeAsync(path);
+        // reacts; one that cannot be read is not reported.
+        if (LoadFolders(path))
+            await OnFolderSelected.InvokeAsync(path);
     }
 
     /// <summary>

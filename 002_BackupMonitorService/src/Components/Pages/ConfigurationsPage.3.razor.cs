@@ -302,7 +302,8 @@ namespace BackupMonitor.Service.Components.Pages
                     // Fallback to HEAD if GET fails (some servers block GET)
                     try
                     {
-                        resp = await Http.SendAsync(new HttpRequestMessage(HttpMethod.Head, HubUrl), cts.Token);
+                        using var head = new HttpRequestMessage(HttpMethod.Head, HubUrl);
+                        resp = await Http.SendAsync(head, cts.Token);
                     }
                     catch (Exception ex)
                     {
@@ -315,6 +316,7 @@ namespace BackupMonitor.Service.Components.Pages
                 // Any HTTP response, including 4xx/5xx, counts as reachable; only the transport
                 // must succeed. Elapsed time includes the failed GET when HEAD was used.
                 _hubPingResult = resp != null ? (true, sw.ElapsedMilliseconds, null) : (false, sw.ElapsedMilliseconds, "Nema odgovora");
+                resp?.Dispose();
             }
             catch (Exception ex)
             {

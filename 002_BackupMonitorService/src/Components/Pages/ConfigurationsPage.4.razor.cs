@@ -81,8 +81,9 @@ namespace BackupMonitor.Service.Components.Pages
             await JS.InvokeVoidAsync("navigator.clipboard.writeText", _ostalo.DatabaseUsername);
 
             _copiedDbUser = true;
-            // The handler yields during the delay, so the copied state is shown for about 1.5 s.
-            // The explicit re-render then clears it.
+            // The automatic render ran at the JS await, so the copied state is rendered here and
+            // shown for about 1.5 s. The explicit re-render then clears it.
+            StateHasChanged();
             await Task.Delay(1500);
             _copiedDbUser = false;
 

@@ -110,7 +110,7 @@ namespace BackupMonitor.Service.Components.Pages
             if (IsFilePicker)
             {
                 builder.OpenComponent<FileBrowser>(36);
-                builder.AddComponentParameter(37, "SelectedFile", "SelectedPath");
+                builder.AddComponentParameter(37, "SelectedFile", SelectedPath);
                 builder.AddComponentParameter(38, "OnFileSelected", EventCallback.Factory.Create<string>(this, OnFolderSelected));
                 builder.AddComponentParameter(39, "AllowedExtensions", AllowedExtensions);
                 builder.CloseComponent();
@@ -118,7 +118,7 @@ namespace BackupMonitor.Service.Components.Pages
             else
             {
                 builder.OpenComponent<FolderBrowser>(40);
-                builder.AddComponentParameter(41, "SelectedPath", "SelectedPath");
+                builder.AddComponentParameter(41, "SelectedPath", SelectedPath);
                 builder.AddComponentParameter(42, "OnFolderSelected", EventCallback.Factory.Create<string>(this, OnFolderSelected));
                 builder.CloseComponent();
             }

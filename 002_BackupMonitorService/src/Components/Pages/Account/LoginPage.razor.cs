@@ -1,4 +1,5 @@
 using BackupMonitor.Data.Services;
+using BackupMonitor.Data.Utils;
 using BackupMonitor.Service.Data;
 using BackupMonitor.Service.Helper;
 using BackupMonitor.Service.Interfaces;
@@ -176,12 +177,21 @@ namespace BackupMonitor.Service.Components.Pages.Account
                 return;
             }
 
-            user.Password = EncryptionService.Decrypt(user.Password);
+            // Passwords are kept as salted PBKDF2 hashes. One still kept encrypted, by a database
+            // made before, is checked by decrypting it and is then stored as a hash.
+            var hasher = new PasswordHasher();
+            bool hashed = user.Password.Contains(';');
 
-            if (user.Password != Input.Lozinka)
+            if (hashed ? !hasher.Verify(user.Password, Input.Lozinka) : EncryptionService.Decrypt(user.Password) != Input.Lozinka)
             {
                 ErrorMessage = "Pogrešna lozinka!";
                 return;
+            }
+
+            if (!hashed)
+            {
+                user.Password = hasher.Hash(Input.Lozinka);
+                await DbContext.SaveChangesAsync();
             }
 
             var claims = new List<Claim>
