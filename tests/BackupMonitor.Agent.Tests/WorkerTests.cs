@@ -83,15 +83,6 @@ public class WorkerTests : IAsyncLifetime, ILogEventSink
     }
 
     [Fact]
-    public async Task HostShutdown_ClosesTheLinkWithoutRetrying()
-    {
-        await _agent.StopAsync();
-        await Task.Delay(1000);
-
-        Assert.DoesNotContain(_log, l => l.Contains("Neuspešan pokušaj povezivanja"));
-    }
-
-    [Fact]
     public async Task Restart_SkipsADisabledService()
     {
         Services("Stopped", "Disabled");

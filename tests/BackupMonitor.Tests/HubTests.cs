@@ -41,7 +41,7 @@ public class HubTests : IClassFixture<HubTests.KestrelServiceFactory>, IAsyncLif
         // The hub is set only after the service's own start-up has looked for it, so only the
         // tests open hub links.
         await WaitUntil(() => _factory.Services.GetRequiredService<InternalSignalRHubService>().InternalConnectionState == HubConnectionState.Connected);
-        await _services.GetRequiredService<IHubService>().UpsertAsync(new HubModel { HubAddress = "http://127.0.0.1/", HubPort = port, KoristiPort = true, HubName = "backuphub", AutoReconnectDelay = 1 });
+        await _services.GetRequiredService<IHubService>().UpsertAsync(new HubModel { HubAddress = "http://127.0.0.1", HubPort = port, KoristiPort = true, HubName = "backuphub", AutoReconnectDelay = 1 });
     }
 
     public async Task DisposeAsync() => await _hub.DisposeAsync();
