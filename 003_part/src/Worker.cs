@@ -197,7 +197,7 @@ public class Worker : Microsoft.Extensions.Hosting.BackgroundService
             // The informational version is preferred. If it is empty, the file's product version
             // is used, then the file version, then "unknown".
             if (!string.IsNullOrWhiteSpace(info))
-                return info!;
+                return info;
 
             var fvi = FileVersionInfo.GetVersionInfo(asm.Location);
             return fvi.ProductVersion ?? fvi.FileVersion ?? "unknown";
@@ -708,8 +708,7 @@ public class Worker : Microsoft.Extensions.Hosting.BackgroundService
         if (!m.Success)
             return "0.0.0";
 
-        var raw = m.Value;
-        var parts = raw.Split('.', StringSplitOptions.RemoveEmptyEntries);
+        var parts = m.Value.Split('.', StringSplitOptions.RemoveEmptyEntries);
 
         var major = parts.Length > 0 ? parts[0] : "0";
         var minor = parts.Length > 1 ? parts[1] : "0";
@@ -950,7 +949,7 @@ public class Worker : Microsoft.Extensions.Hosting.BackgroundService
 
             // The search walks the whole InnerException chain. The loop ends when it reaches null,
             // and then false is returned.
-            ex = ex.InnerException!;
+            ex = ex.InnerException;
         }
 
         return false;
