@@ -52,7 +52,7 @@ namespace BackupMonitor.Service.Helper
             }
         }
 
-        // Handter za SignalR
+        // Handler za SignalR
         private static event Action SignalRStateChanged;
 
         public static void SubscribeSignalRStateChanged(Action handler)
