@@ -8,14 +8,14 @@ namespace BackupMonitor.Service.Data
 {
     public class AppDbContext : DbContext
     {
-        IEncryptionService sh;
+        IEncryptionService _encryptionService;
         /// <summary>
         /// OnModelCreating normally runs only once per context type and the model is then cached,
         /// so the seeded passwords are encrypted by the service of the first context created.
         /// </summary>
         public AppDbContext(DbContextOptions<AppDbContext> options, IEncryptionService encryptionService) : base(options)
         {
-            sh = encryptionService;
+            _encryptionService = encryptionService;
         }
 
         public DbSet<ConfigurationModel> Configurations { get; set; }
@@ -60,7 +60,7 @@ namespace BackupMonitor.Service.Data
             {
                 Id = 1,
                 DatabaseUsername = "SYSDBA",
-                DatabasePassword = sh.Encrypt("masterkey"),
+                DatabasePassword = _encryptionService.Encrypt("masterkey"),
                 DatabasePort = 3050
             });
 
@@ -73,7 +73,7 @@ namespace BackupMonitor.Service.Data
                     Address = "ftp.primary-storage.example",
                     Port = 53556,
                     Username = "ftp-user",
-                    Password = sh.Encrypt("<FTP_PASSWORD>"),
+                    Password = _encryptionService.Encrypt("<FTP_PASSWORD>"),
                     Encryption = "Explicit",
                     EnableDelete = false
                 },
@@ -84,7 +84,7 @@ namespace BackupMonitor.Service.Data
                     Address = "storagebox.example",
                     Port = 22,
                     Username = "storage-user",
-                    Password = sh.Encrypt("<SFTP_PASSWORD>"),
+                    Password = _encryptionService.Encrypt("<SFTP_PASSWORD>"),
                     Encryption = "SFTP",
                     EnableDelete = false
                 },
@@ -95,7 +95,7 @@ namespace BackupMonitor.Service.Data
                     Address = "backupmonitor.example",
                     Port = 53556,
                     Username = "client",
-                    Password = sh.Encrypt("<ADMIN_PASSWORD>"),
+                    Password = _encryptionService.Encrypt("<ADMIN_PASSWORD>"),
                     Encryption = "Explicit",
                     EnableDelete = false
                 }

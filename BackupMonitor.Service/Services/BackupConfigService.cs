@@ -16,13 +16,11 @@ namespace BackupMonitor.Service.Services
 
         public async Task<BackupModel?> GetBackupForConfigurationAsync(int configurationId)
         {
-            var entity = await _db.Backups
+            return await _db.Backups
                 .Include(b => b.Times)
                 .Include(b => b.Ftps)
                 .Where(b => b.ConfigurationID == configurationId)
                 .FirstOrDefaultAsync();
-
-            return entity;
         }
 
         public async Task<BackupModel> CreateAsync(BackupModel model)
@@ -216,8 +214,7 @@ namespace BackupMonitor.Service.Services
 
             // The update is re-read from the database so the caller gets the stored child rows
             // with their real Ids.
-            var updated = await ReloadAsync(dbEntity.Id);
-            return updated;
+            return await ReloadAsync(dbEntity.Id);
         }
 
         public async Task DeleteAsync(int backupId)
@@ -260,12 +257,10 @@ namespace BackupMonitor.Service.Services
 
         private async Task<BackupModel> ReloadAsync(int id)
         {
-            var entity = await _db.Backups
+            return await _db.Backups
                 .Include(b => b.Times)
                 .Include(b => b.Ftps)
                 .FirstAsync(b => b.Id == id);
-
-            return entity;
         }
 
         /// <summary>

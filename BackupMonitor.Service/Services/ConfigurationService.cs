@@ -23,8 +23,7 @@ namespace BackupMonitor.Service.Services
         {
             try
             {
-                var _connections = await _dbContext.Configurations.OrderBy(c => c.Id).ToListAsync();
-                return _connections ?? new List<ConfigurationModel>();
+                return await _dbContext.Configurations.OrderBy(c => c.Id).ToListAsync();
             }
             catch (Exception ex)
             {

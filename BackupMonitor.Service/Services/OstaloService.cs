@@ -17,21 +17,17 @@ public class OstaloService:IOstaloService
     {
         // The result is detached, so edits to it are not saved; with no ordering, "first" is
         // whichever row the database returns.
-        var setting = await _context
+        return await _context
           .Set<OstaloModel>()
           .AsNoTracking()
           .FirstOrDefaultAsync();
-
-        return setting;
     }
     public async Task<OstaloModel?> GetByIdAsync(int id)
     {
         // FindAsync reuses an entity this context already tracks, and the result stays tracked.
-        var setting = await _context
+        return await _context
           .Set<OstaloModel>()
           .FindAsync(id);
-
-        return setting;
     }
     public async Task<OstaloModel?> UpsertAsync(OstaloModel model)
     {

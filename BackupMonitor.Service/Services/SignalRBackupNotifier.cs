@@ -40,13 +40,13 @@ namespace BackupMonitor.Service.Services
 
         // ------------------------------------------------------------ pronalaženje konekcije
 
-        private async Task<(Microsoft.AspNetCore.SignalR.Client.HubConnection? conn, BackupMonitor.Data.Models.BackupModel? model)> ResolveConnectionAsync(int backupModelId, CancellationToken ct)
+        private async Task<(HubConnection? conn, BackupModel? model)> ResolveConnectionAsync(int backupModelId, CancellationToken ct)
         {
             try
             {
                 // Every notification reads the model twice, once here and once in GetConfigAsync,
                 // so a model removed in between can give an envelope and a send that disagree.
-                var model = await db.Set<BackupMonitor.Data.Models.BackupModel>()
+                var model = await db.Set<BackupModel>()
                                     .AsNoTracking()
                                     .FirstOrDefaultAsync(b => b.Id == backupModelId, ct);
 
@@ -185,7 +185,7 @@ namespace BackupMonitor.Service.Services
         /// </summary>
         private async Task<DateTime?> ComputeNextBackupUtcAsync(int backupModelId, DateTime finishedUtc, CancellationToken ct)
         {
-            List<TimeOnly> times = await db.Set<BackupMonitor.Data.Models.BackupTimeModel>()
+            List<TimeOnly> times = await db.Set<BackupTimeModel>()
                 .AsNoTracking()
                 .Where(t => t.BackupId == backupModelId)
                 .Select(t => t.Time)
@@ -271,7 +271,7 @@ namespace BackupMonitor.Service.Services
         {
             try
             {
-                var model = await db.Set<BackupMonitor.Data.Models.BackupModel>()
+                var model = await db.Set<BackupModel>()
                                     .AsNoTracking()
                                     .FirstOrDefaultAsync(b => b.Id == backupModelId, ct);
                 if (model is null) return (null, null, null);

@@ -298,7 +298,7 @@ namespace BackupMonitor.Service.Services
 
                         options.HttpMessageHandlerFactory = (e) =>
                         {
-                            var handler = new SocketsHttpHandler
+                            return new SocketsHttpHandler
                             {
                                 ConnectTimeout = TimeSpan.FromSeconds(20),
                                 PooledConnectionIdleTimeout = TimeSpan.FromMinutes(2),
@@ -310,7 +310,6 @@ namespace BackupMonitor.Service.Services
                                     ApplicationProtocols = new List<SslApplicationProtocol> { SslApplicationProtocol.Http11 }
                                 }
                             };
-                            return handler;
                         };
                     })
                     .WithAutomaticReconnect()
@@ -557,8 +556,6 @@ namespace BackupMonitor.Service.Services
                 var currentVersion = MyProc.NormalizeVersionXyz(System.Diagnostics.FileVersionInfo.GetVersionInfo(typeof(Program).Assembly.Location).ProductVersion)
                     ?? typeof(Program).Assembly.GetName().Version?.ToString(3)
                        ?? "0.0.0";
-
-                var currentFullVersion = typeof(Program).Assembly.GetName().Version?.ToString() ?? "1.0.0.0";
 
                 if (Version.Parse(info.Version) > Version.Parse(currentVersion))
                 {
