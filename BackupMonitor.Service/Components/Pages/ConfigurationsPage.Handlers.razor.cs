@@ -163,7 +163,7 @@ namespace BackupMonitor.Service.Components.Pages
                 // Only the length of the decrypted password is used, for masking. A decrypt
                 // failure shows "(greška)" instead of breaking the render.
                 var dec = EncryptionService.Decrypt(_ostalo.DatabasePassword ?? string.Empty) ?? string.Empty;
-                return MaskPwd(dec) + "";
+                return MaskPwd(dec);
             }
             catch
             {
