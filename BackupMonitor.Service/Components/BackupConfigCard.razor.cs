@@ -2419,11 +2419,10 @@ namespace BackupMonitor.Service.Components
         {
             try
             {
-                var folder = await Db.Set<ConfigurationModel>()
+                return await Db.Set<ConfigurationModel>()
                     .Where(c => c.Id == ConfigurationId)
                     .Select(c => c.BackupFolder)
                     .FirstOrDefaultAsync();
-                return folder;
             }
             catch { return null; }
         }
@@ -2772,7 +2771,7 @@ namespace BackupMonitor.Service.Components
 
         private static BackupModel Clone(BackupModel src)
         {
-            var m = new BackupModel
+            return new BackupModel
             {
                 Id = src.Id,
                 ConfigurationID = src.ConfigurationID,
@@ -2793,7 +2792,6 @@ namespace BackupMonitor.Service.Components
                 Times = src.Times?.Select(t => new BackupTimeModel { Id = t.Id, Time = t.Time, BackupId = t.BackupId }).ToList() ?? new(),
                 Ftps = src.Ftps?.Select(f => new BackupFtpModel { Id = f.Id, FtpId = f.FtpId, BackupId = f.BackupId }).ToList() ?? new()
             };
-            return m;
         }
         /// <summary>
         /// Tidies the model just before it is saved. Times keep the first entry of each duplicate
