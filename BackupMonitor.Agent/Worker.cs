@@ -937,13 +937,13 @@ public class Worker : Microsoft.Extensions.Hosting.BackgroundService
             if (ex is IOException ioex && ioex.InnerException is SocketException soex)
             {
                 // 10054: Connection was forcibly closed by the remote host
-                if (soex.SocketErrorCode == SocketError.ConnectionReset || soex.ErrorCode == 10054)
+                if (soex.SocketErrorCode == SocketError.ConnectionReset || soex.ErrorCode == (int)SocketError.ConnectionReset)
                     return true;
             }
 
             if (ex is SocketException soex2)
             {
-                if (soex2.SocketErrorCode == SocketError.ConnectionReset || soex2.ErrorCode == 10054)
+                if (soex2.SocketErrorCode == SocketError.ConnectionReset || soex2.ErrorCode == (int)SocketError.ConnectionReset)
                     return true;
             }
 
